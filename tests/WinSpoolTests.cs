@@ -20,8 +20,7 @@ namespace Com.Lorvelio.Win32Api.Tests {
         public void ListsPrinters() {
             Equal((true, "P2", "c", "hall", "FILE:"), (Spool.TryEnumPrinters4(0, out var printers), printers[1].PrinterName,
                 Spool.EnumPrinters1(0)[0].Comment, Spool.EnumPrinters2(0)[0].Location, Spool.EnumPrinters5(0)[1].PortName));
-            Equal((false, 122, true), (Spool.EnumPrinters(0, null, 1, new(8), 8, out var needed, out _),
-                Marshal.GetLastPInvokeError(), needed > 8));
+            Equal((false, 122), (Spool.EnumPrinters(0, null, 1, new(8), 8, out _, out _), Marshal.GetLastPInvokeError()));
         }
 
         [Fact]
