@@ -110,7 +110,9 @@ int DeletePrinter(H *h) { return h->r->kind != 1 ? fail(6) : (h->r->kind = 0, bi
 
 D *FindFirstPrinterChangeNotification(H *, D filter, D, void *) {
     D *n = malloc(sizeof *n);
-    return bits = 0, *n = filter, n;
+    *n = filter;
+    bits = 0;
+    return n;
 }
 
 int FindNextPrinterChangeNotification(D *n, D *changed, void *options, D **info) {
