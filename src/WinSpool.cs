@@ -30,11 +30,10 @@ namespace Com.Lorvelio.Win32Api.Libraries {
                 var target = types[^1] == typeof(string[]).MakeByRefType() ? "EnumPortNames" : name[3..];
                 var call = typeof(IWinSpool).GetMethod(target, types[..^1]);
                 try {
-                    args[^1] = call != null
-                        ? Invoke(call, args[..^1])
+                    args[^1] = call != null ? Invoke(call, args[..^1])
                         : ((IWinSpool)this).EnumPrinters2(PrinterEnum.Local | PrinterEnum.Connections)
-                            .FirstOrDefault(p => p.PrinterName == (string)args[0]);
-                    return args[^1] is not PrinterInfo2Managed { PrinterName: null };
+                            .FirstOrDefault(p => p.PrinterName == (string)args[0]) is { PrinterName: not null } found ? found : throw new Win32Exception(1801);
+                    return true;
                 } catch (Win32Exception) {
                     args[^1] = Array.CreateInstance(types[^1].GetElementType(), 1).GetValue(0);
                     return false;
